@@ -1,6 +1,5 @@
 namespace ArcheryTimers.Droid
 {
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.0.99")]
     public partial class Resource
     {
         public partial class Style

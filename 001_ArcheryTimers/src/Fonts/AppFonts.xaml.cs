@@ -3,7 +3,6 @@ using Xamarin.Forms;
 
 namespace ArcheryTimers.Fonts
 {
-    [XamlFilePath("Fonts\\AppFonts.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AppFonts : ResourceDictionary
     {

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using ArcheryTimers.Code;
 using ArcheryTimers.Models;
+using ArcheryTimers.Views;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Plugin.SimpleAudioPlayer;
@@ -82,6 +83,13 @@ namespace ArcheryTimers.ViewModels
         [Reactive] public string TimerGroupSetCountDisplayUI { get; set; }
 
         [Reactive] public MyTimerDisplay CurrentTimer { get; set; }
+
+        /// <summary>
+        /// The page's step carousel and its behavior, handed over once a timer is shown.
+        /// </summary>
+        public JumpToLocationBehavior CarouselBehavior { get; set; }
+
+        public CarouselView DisplayTimersCollectionView { get; set; }
 
         #endregion Variables
 

@@ -1,8 +1,6 @@
-using ArcheryTimers.Data;
 using ArcheryTimers.Models;
 using ArcheryTimers.Services;
 using ArcheryTimers.ViewModels;
-using MarcTron.Plugin;
 using Shiny;
 using System;
 using Xamarin.Essentials;
@@ -14,12 +12,23 @@ namespace ArcheryTimers.Views
 {
     public partial class TimersPage : ContentPage
     {
+        // The named views the page builds in InitializeComponent.
+        private TimersPage BrowseRoutinesPageName;
+        private RowDefinition AdRowDefinition;
+        private CollectionView ItemsListView;
+        private Button NewTimerPopupButton;
+        private StackLayout AdMobStackLayout;
+        private StackLayout NotAdMobTop;
+
         /// <summary>
-        /// Constructor only builds the view tree.
+        /// Loads one timer row from the page's item template.
         /// </summary>
-        public TimersPage()
+        private sealed class TimerItemTemplate
         {
-            InitializeComponent();
+            internal object[] parentValues;
+            internal TimersPage root;
+
+            internal object LoadDataTemplate() => root.LoadTimerItemTemplate();
         }
 
         /// <summary>
@@ -30,7 +39,7 @@ namespace ArcheryTimers.Views
         {
             BrowseRoutinesPageName = this;
 
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
             SetValue(iOSSpecific.NavigationPage.StatusBarTextColorModeProperty, iOSSpecific.StatusBarTextColorMode.MatchNavigationBarTextLuminosity);
             SetValue(iOSSpecific.Page.UseSafeAreaProperty, true);
             BackgroundColor = Color.FromHex("#005A00");

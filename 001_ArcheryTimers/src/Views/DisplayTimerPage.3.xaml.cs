@@ -49,54 +49,8 @@ namespace ArcheryTimers.Views
     }
 
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DisplayTimerPage : ContentPage
     {
-        public DisplayTimerPage()
-        {
-
-            InitializeComponent();
-
-            // Null displays are filtered out so ScrollTo is only called with an actual item.
-            ViewModel.ObservableForProperty(vm => vm.RunningMyTimerDisplay)
-                .ObserveOn(RxApp.MainThreadScheduler)
-                .Select(x => x.Value)
-                .Where(v => v != null)
-                .SubscribeOn(RxApp.MainThreadScheduler)
-                .Subscribe(JumpToLocationAsync);
-
-            ViewModel.ObservableForProperty(vm => vm.IsLocked)
-                .ObserveOn(RxApp.MainThreadScheduler)
-                .Select(x => x.Value)
-                .Subscribe(isLocked => IsEditable = isLocked)
-                .DisposeWith(CompositeDisposable);
-
-            ViewModel.ObservableForProperty(vm => vm.RunningMyTimer)
-                .ObserveOn(RxApp.MainThreadScheduler)
-                .SubscribeOn(RxApp.MainThreadScheduler)
-                .Select(x => x.Value)
-                .Where(x => x != null)
-                .Subscribe(
-                            x =>
-                            {
-                                // The carousel is handed over only after a non-null running timer
-                                // arrives and the behavior exists, so the page logic never
-                                // receives a half-wired carousel.
-                                if (CarouselBehavior != null)
-                                {
-                                    CarouselBehavior.Carousel = DisplayTimersCollectionView;
-                                    if (ViewModel != null)
-                                    {
-                                        ViewModel.CarouselBehavior = CarouselBehavior;
-                                        ViewModel.DisplayTimersCollectionView = DisplayTimersCollectionView;
-                                    }
-                                }
-
-                            }
-                                )
-                .DisposeWith(CompositeDisposable);
-        }
-
         /// <summary>
         /// Runs as a subscription callback, so any exception is caught and logged here rather than
         /// escaping the handler.

@@ -43,7 +43,7 @@ namespace ArcheryTimers.Views {
             /// </summary>
             internal object LoadDataTemplate() {
                 var __rootElement = new Grid();
-                __rootElement.SetValue(Layout.PaddingProperty, new Thickness(5D, 0D, 5D, 0D));
+                __rootElement.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(5D, 0D, 5D, 0D));
                 // The height follows the collection view's own Height, not the item's data, so
                 // every card resizes when the list is resized. If no converter named
                 // HeightConverter is found, the converter is null and the raw list height is used.
@@ -57,7 +57,7 @@ namespace ArcheryTimers.Views {
                 // padding.
                 var __frame1 = new Xamarin.Forms.Frame();
                 __frame1.SetValue(View.MarginProperty, new Thickness(0D));
-                __frame1.SetValue(Layout.PaddingProperty, new Thickness(0D));
+                __frame1.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(0D));
                 // Bound to the item's StepColor, so the background follows the step; the labels
                 // bind StepTextColor so the text keeps its contrast against that colour.
                 __frame1.SetBinding(VisualElement.BackgroundColorProperty, "StepColor");
@@ -80,7 +80,7 @@ namespace ArcheryTimers.Views {
                 __frame1.GestureRecognizers.Add(tapGestureRecognizer1);
                 
                 var __grid2 = new Grid();
-                __grid2.SetValue(Layout.PaddingProperty, new Thickness(0D, 0D, 0D, 0D));
+                __grid2.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(0D, 0D, 0D, 0D));
                 __grid2.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
                 __grid2.SetValue(Grid.RowSpacingProperty, 0D);
                 __grid2.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);

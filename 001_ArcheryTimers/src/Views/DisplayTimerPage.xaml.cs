@@ -1,12 +1,12 @@
 using System;
 using System.ComponentModel;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using ArcheryTimers.Code;
 using ArcheryTimers.Models;
 using ArcheryTimers.ViewModels;
 using MarcTron.Plugin.Controls;
-using MarcTron.Plugin.Extra;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Crashes;
 using Plugin.SimpleAudioPlayer;
@@ -17,6 +17,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Application = Xamarin.Forms.Application;
 using Xamarin.Forms.Xaml;
 
 namespace ArcheryTimers.Views
@@ -32,6 +33,11 @@ namespace ArcheryTimers.Views
 
         MTAdView AdMobTop;
 
+        /// <summary>
+        /// Follows the view model's lock.
+        /// </summary>
+        public bool IsEditable { get; set; }
+
         #region Constructor
 
         public DisplayTimerPage()
@@ -40,6 +46,7 @@ namespace ArcheryTimers.Views
 
             InitializeComponent();
             BindingContext = displayTimerViewModel = new DisplayTimerViewModel();
+            DisplayTimersCollectionView.ItemTemplate = new DataTemplate(new TimerStepTemplate(this).LoadDataTemplate);
 
             PropertyChanged += ContentPageBase_PropertyChanged;
 
@@ -99,35 +106,44 @@ namespace ArcheryTimers.Views
             }
 
             //If there is a timer to display then display it.
-
-            displayTimerViewModel.WhenAny(vm => vm.CurrentTimer, x => x.Value)
-                .Where(x => x != null)
+            // Null displays are filtered out so ScrollTo is only called with an actual item.
+            displayTimerViewModel.ObservableForProperty(vm => vm.CurrentTimer)
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(async x =>
-                {
-                    try
-                    {
-                        // The half-second wait and the later quarter-second wait give the bindings
-                        // and the collection view time to settle before ScrollTo is called.
-                        await Task.Delay(500);
-                        RefreshDataBindings();
-                        DisplayTimersCollectionView.ItemsSource = displayTimerViewModel.CurrentTimer.MyTimerDisplayList;
+                .Select(x => x.Value)
+                .Where(v => v != null)
+                .SubscribeOn(RxApp.MainThreadScheduler)
+                .Subscribe(JumpToLocationAsync);
 
-                        await Task.Delay(250);
+            displayTimerViewModel.ObservableForProperty(vm => vm.IsLocked)
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .Select(x => x.Value)
+                .Subscribe(isLocked => IsEditable = isLocked)
+                .DisposeWith(disposables);
 
-                        // Scrolls to the lowest key whose value is not Constants.TimerIsOver, so
-                        // the first unfinished step is brought into view. Min throws on an empty
-                        // sequence, which happens when every step is over; the catch below records
-                        // that.
-                        DisplayTimersCollectionView.ScrollTo(Convert.ToInt32(displayTimerViewModel.CurrentTimer.MyTimerDisplayList
-                            .Where(v => v.Value.ToString() != Constants.TimerIsOver).Min(y => y.Key).ToString()));
-                    }
-                    catch (Exception exception)
-                    {
-                        System.Diagnostics.Debug.WriteLine(exception);
-                        Crashes.TrackError(exception);
-                    }
-                });
+            displayTimerViewModel.ObservableForProperty(vm => vm.MyTimer)
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .SubscribeOn(RxApp.MainThreadScheduler)
+                .Select(x => x.Value)
+                .Where(x => x != null)
+                .Subscribe(
+                            x =>
+                            {
+                                // The carousel is handed over only after a non-null running timer
+                                // arrives and the behavior exists, so the page logic never
+                                // receives a half-wired carousel.
+                                if (CarouselBehavior != null)
+                                {
+                                    CarouselBehavior.Carousel = DisplayTimersCollectionView;
+                                    if (displayTimerViewModel != null)
+                                    {
+                                        displayTimerViewModel.CarouselBehavior = CarouselBehavior;
+                                        displayTimerViewModel.DisplayTimersCollectionView = DisplayTimersCollectionView;
+                                    }
+                                }
+
+                            }
+                                )
+                .DisposeWith(disposables);
 
             // x true shows Play and hides Pause; false does the opposite. The null check covers a
             // call before the XAML controls exist.

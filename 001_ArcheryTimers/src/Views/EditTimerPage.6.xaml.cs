@@ -1,4 +1,3 @@
-using ArcheryTimers.Helpers;
 using ArcheryTimers.ViewModels;
 using Xamarin.Forms;
 
@@ -6,18 +5,6 @@ namespace ArcheryTimers.Views
 {
     public partial class EditTimerPage : ContentPage
     {
-        public EditTimerPage()
-        {
-            InitializeComponent();
-            BindingContext = new EditTimerViewModel();
-        }
-
-        async protected override void OnAppearing()
-        {
-            base.OnAppearing();
-            CheckLabels();
-        }
-
         void CheckLabels()
         {
             //In order to hide labels with width changed on EditTimerViewModel cs

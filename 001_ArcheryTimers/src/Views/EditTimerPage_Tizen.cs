@@ -7,8 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using MarcTron.Plugin.Controls;
-using MarcTron.Plugin.Extra;
 using Xamarin.Essentials;
+using Microsoft.AppCenter.Analytics;
 using Application = Xamarin.Forms.Application;
 using ContentPage = Xamarin.Forms.ContentPage;
 using Label = Xamarin.Forms.Label;
@@ -32,9 +32,17 @@ namespace ArcheryTimers.Views
         {
             _shouldSetEvents = true;
                 
+			// Builds the page from its XAML, which is compiled ahead of time.
             InitializeComponent();
 
             BindingContext = editTimerViewModel = new EditTimerViewModel();
+
+            // Each item in the set list is built by CreateSetView, so every row gets its own pair
+            // of entries bound to that row's set.
+            TimerGroupEntrySetList.ItemTemplate = new DataTemplate(CreateSetView);
+            // The timer's own fields head the list, and each set ends with its Set End line.
+            TimersCollectionView.HeaderTemplate = new DataTemplate(new q { root = this }.LoadDataTemplate);
+            TimersCollectionView.GroupFooterTemplate = new DataTemplate(new u().LoadDataTemplate);
             
             PropertyChanged += ContentPageBase_PropertyChanged;
 
@@ -97,6 +105,8 @@ namespace ArcheryTimers.Views
                     }   
                 }
             }
+
+            Analytics.TrackEvent("EditTimerPage");
         }
 
         protected override async void OnAppearing()
@@ -104,6 +114,7 @@ namespace ArcheryTimers.Views
             base.OnAppearing();
             
             DependencyService.Get<IStatusBarStyleManager>().SetColoredStatusBar("#FF005a00", false);
+            CheckLabels();
 
             if (_showAds)
             {
@@ -220,6 +231,24 @@ namespace ArcheryTimers.Views
             {
                 this.editTimerViewModel.DeleteMyTimerCommand.Execute(myTimer);
             }
+        }
+
+        private async void EditRepeatGroupLabel(object sender, EventArgs e)
+        {
+            // The Repeat button sits in its group's header, so its binding context is that group.
+            if ((sender as BindableObject)?.BindingContext is MyTimerGroup myTimerGroup)
+            {
+                string setName = await DisplayPromptAsync("Repeat Group", "Name", initialValue: myTimerGroup.SetName);
+                if (setName != null)
+                {
+                    myTimerGroup.SetName = setName;
+                }
+            }
+        }
+
+        private sealed partial class q
+        {
+            internal EditTimerPage root;
         }
 
         private void SaveAndPlayButton_OnClicked(object sender, EventArgs e)

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 
 namespace ArcheryTimers.Views
 {
-    [Xamarin.Forms.Xaml.XamlFilePath("Views\\SettingsLicensesPage.xaml")]
     public partial class SettingsLicensesPage : ContentPage
     {
         private bool disable = false;

@@ -6,7 +6,9 @@ using Syncfusion.XForms.Buttons;
 using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Application = Xamarin.Forms.Application;
 using Thickness = Xamarin.Forms.Thickness;
 
 namespace ArcheryTimers.Views

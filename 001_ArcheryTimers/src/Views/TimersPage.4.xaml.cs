@@ -1,9 +1,6 @@
 using System.Reactive;
 using System.Reactive.Linq;
-using ArcheryTimers.Enums;
 using ArcheryTimers.Models;
-using ArcheryTimers.Timers;
-using ArcheryTimers.Utilities;
 using ArcheryTimers.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -6,13 +6,14 @@ using ArcheryTimers.Code;
 using ArcheryTimers.Models;
 using ArcheryTimers.ViewModels;
 using MarcTron.Plugin.Controls;
-using MarcTron.Plugin.Extra;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Application = Xamarin.Forms.Application;
 using Page = Xamarin.Forms.Page;
 
 namespace ArcheryTimers.Views

@@ -7,6 +7,8 @@ using ArcheryTimers.Code;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ArcheryTimers.Droid.Code.IDeviceAndroid))]
+
 namespace ArcheryTimers.Droid.Code
 {
     /// <summary>

@@ -5,6 +5,8 @@ using ArcheryTimers.Code;
 using AndroidGraphics = Android.Graphics;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ArcheryTimers.Droid.Code.StatusBarStyleManager))]
+
 namespace ArcheryTimers.Droid.Code
 {
 	public class StatusBarStyleManager: IStatusBarStyleManager

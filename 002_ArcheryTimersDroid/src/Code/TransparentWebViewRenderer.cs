@@ -3,6 +3,8 @@ using Android.Graphics;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(WebView), typeof(ArcheryTimers.Droid.Code.TransparentWebViewRenderer))]
+
 namespace ArcheryTimers.Droid.Code
 {
     public class TransparentWebViewRenderer : WebViewRenderer

@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using AndroidHost;
+using ArcheryTimers.Services;
+using SQLite;
+using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.Forms;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ArcheryTimers.Tests
+{
+    /// <summary>
+    /// One launch of the app as stubs/AndroidHost launches it, on a data folder of its own (or the
+    /// one of an earlier launch, for a restart). Disposing it ends the launch as the end of the
+    /// app's process would.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        public AppSession(string home = null)
+        {
+            Launcher.StartLooperThread();
+            Home = home ?? Directory.CreateTempSubdirectory("archerytimers-").FullName;
+            Environment.SetEnvironmentVariable("HOME", Home);
+            Launcher = new Launcher(typeof(Droid.MainActivity).Assembly);
+            Launcher.Launch();
+        }
+
+        public string Home { get; }
+
+        public Launcher Launcher { get; }
+
+        public Shell Shell => Run(() => Shell.Current);
+
+        public T Run<T>(Func<T> work) => Launcher.Run(work);
+
+        public void Run(Action work) => Launcher.Run(work);
+
+        /// <summary>The page the Shell shows at the root of its first tab.</summary>
+        public T RootPage<T>() where T : Page
+            => Run(() => (T)((IShellContentController)Shell.Current.CurrentItem.CurrentItem.CurrentItem).Page);
+
+        /// <summary>Waits until the condition, checked on the main looper, holds.</summary>
+        public void WaitUntil(Func<bool> condition, int timeoutMs = 10000)
+        {
+            var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            while (!Run(condition))
+            {
+                if (DateTime.UtcNow > deadline)
+                {
+                    throw new TimeoutException("The app did not reach the expected state.");
+                }
+
+                Thread.Sleep(20);
+            }
+        }
+
+        public void Dispose()
+        {
+            Launcher.Pause();
+            Run(() => Popup.Shown.Clear());
+            var db = typeof(DataStore).GetField("_db", BindingFlags.NonPublic | BindingFlags.Static);
+            (db.GetValue(null) as SQLiteAsyncConnection)?.CloseAsync().Wait();
+            db.SetValue(null, null);
+        }
+    }
+}

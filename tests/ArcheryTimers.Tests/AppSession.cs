@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using AndroidHost;
 using ArcheryTimers.Services;
 using SQLite;
@@ -35,7 +36,22 @@ namespace ArcheryTimers.Tests
 
         public Shell Shell => Run(() => Shell.Current);
 
-        public T Run<T>(Func<T> work) => Launcher.Run(work);
+        /// <summary>Runs work on the main looper, as a user's touch would, and gives its result.</summary>
+        public T Run<T>(Func<T> work)
+        {
+            if (Android.OS.Looper.MainLooper.IsCurrentThread)
+            {
+                return work();
+            }
+
+            var run = Task.Run(() => Launcher.Run(work));
+            if (!run.Wait(30000))
+            {
+                throw new TimeoutException("The main looper stayed busy.");
+            }
+
+            return run.Result;
+        }
 
         public void Run(Action work) => Launcher.Run(work);
 

@@ -82,8 +82,8 @@ namespace Xamarin.Forms.Platform.Android
             base.OnPause();
         }
 
-        /// <summary>The app's lifecycle calls are internal to Xamarin.Forms, as they are for the real platform.</summary>
+        /// <summary>The app's lifecycle calls, some internal to Xamarin.Forms as they are for the real platform.</summary>
         void Invoke(string method)
-            => typeof(Application).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null)?.Invoke(_application, null);
+            => typeof(Application).GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null)?.Invoke(_application, null);
     }
 }

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using AndroidHost;
 using ArcheryTimers.Services;
+using ArcheryTimers.ViewModels;
 using SQLite;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
@@ -58,6 +59,20 @@ namespace ArcheryTimers.Tests
         /// <summary>The page the Shell shows at the root of its first tab.</summary>
         public T RootPage<T>() where T : Page
             => Run(() => (T)((IShellContentController)Shell.Current.CurrentItem.CurrentItem.CurrentItem).Page);
+
+        /// <summary>
+        /// Waits for the timer list of a first launch to load, and leaves the log consent page
+        /// that opens over it.
+        /// </summary>
+        public TimersViewModel OpenTimerList()
+        {
+            var list = RootPage<Views.TimersPage>();
+            var viewModel = Run(() => (TimersViewModel)list.BindingContext);
+            WaitUntil(() => viewModel.MyTimers.Count == 4 && Launcher.ShownPage is Views.SettingsRequestLogConsent);
+            Run(() => Shell.Current.GoToAsync(".."));
+            WaitUntil(() => Launcher.ShownPage == list);
+            return viewModel;
+        }
 
         /// <summary>Waits until the condition, checked on the main looper, holds.</summary>
         public void WaitUntil(Func<bool> condition, int timeoutMs = 10000)

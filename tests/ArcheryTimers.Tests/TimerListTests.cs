@@ -20,12 +20,7 @@ namespace ArcheryTimers.Tests
         public TimerListTests()
         {
             list = app.RootPage<TimersPage>();
-            viewModel = app.Run(() => (TimersViewModel)list.BindingContext);
-            app.WaitUntil(() => viewModel.MyTimers.Count == 4);
-            // The first launch opens the log consent page over the list; the user leaves it.
-            app.WaitUntil(() => app.Launcher.ShownPage is SettingsRequestLogConsent);
-            app.Run(() => Shell.Current.GoToAsync(".."));
-            app.WaitUntil(() => app.Launcher.ShownPage == list);
+            viewModel = app.OpenTimerList();
         }
 
         public void Dispose() => app.Dispose();

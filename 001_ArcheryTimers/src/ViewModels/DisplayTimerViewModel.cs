@@ -501,7 +501,7 @@ namespace ArcheryTimers.ViewModels
             await Shell.Current.GoToAsync("..");
         }
 
-        private async void OnStop()
+        public async void OnStop()
         {
             IsPlayButtonVisible = true;
             // The job is flagged cancelled and its token cancelled. Resume and pause flags are

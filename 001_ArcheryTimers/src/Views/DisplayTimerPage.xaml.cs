@@ -245,7 +245,7 @@ namespace ArcheryTimers.Views
             {
                 displayTimerViewModel.ToggleScreenLock();
                 // Stops the running timer whenever the page is hidden.
-                displayTimerViewModel.CancelCommand.Execute(null);
+                displayTimerViewModel.OnStop();
             }
 
             if (_showAds)

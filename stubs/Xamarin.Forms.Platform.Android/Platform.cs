@@ -56,6 +56,9 @@ namespace Xamarin.Forms.Platform.Android
         protected void LoadApplication(Application application)
         {
             _application = Current = application;
+            // As a renderer would, each page shown is enabled on the platform, which lets it send
+            // its alerts and prompts to the platform as messages.
+            application.PageAppearing += (sender, page) => page.IsPlatformEnabled = true;
             Invoke("SendStart");
             if (application.MainPage is Shell shell && shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content)
             {

@@ -25,9 +25,10 @@ namespace ArcheryTimers.Tests
         public AppSession(string home = null)
         {
             Launcher.StartLooperThread();
+            Launcher = new Launcher(typeof(Droid.MainActivity).Assembly);
+            EndProcessState();
             Home = home ?? Directory.CreateTempSubdirectory("archerytimers-").FullName;
             Environment.SetEnvironmentVariable("HOME", Home);
-            Launcher = new Launcher(typeof(Droid.MainActivity).Assembly);
             Launcher.Launch();
         }
 
@@ -82,7 +83,7 @@ namespace ArcheryTimers.Tests
             {
                 if (DateTime.UtcNow > deadline)
                 {
-                    throw new TimeoutException("The app did not reach the expected state.");
+                    throw new TimeoutException($"The app did not reach the expected state; it shows {Launcher.ShownPage}.");
                 }
 
                 Thread.Sleep(20);
@@ -92,6 +93,14 @@ namespace ArcheryTimers.Tests
         public void Dispose()
         {
             Launcher.Pause();
+            // What the app still has queued ends with its process: let it run out, then drop it.
+            Thread.Sleep(300);
+            EndProcessState();
+        }
+
+        /// <summary>Drops what a process of the app keeps in memory: its shown popups and its database connection.</summary>
+        void EndProcessState()
+        {
             Run(() => Popup.Shown.Clear());
             var db = typeof(DataStore).GetField("_db", BindingFlags.NonPublic | BindingFlags.Static);
             (db.GetValue(null) as SQLiteAsyncConnection)?.CloseAsync().Wait();

@@ -42,6 +42,8 @@ namespace ArcheryTimers.ViewModels
 
             this.PropertyChanged +=
                 (_, __) => SaveCommand.ChangeCanExecute();
+            // Save depends on the timer's name too, which changes on the timer, not on this view model.
+            this.WhenAnyValue(vm => vm.MyTimer.Name).Subscribe(_ => SaveCommand.ChangeCanExecute());
         }
 
         private void OnAdTapped()

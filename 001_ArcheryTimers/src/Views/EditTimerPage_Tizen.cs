@@ -32,7 +32,7 @@ namespace ArcheryTimers.Views
         {
             _shouldSetEvents = true;
                 
-			// Builds the page from its XAML, which is compiled ahead of time.
+            // Builds the page from its XAML, which is compiled ahead of time.
             InitializeComponent();
 
             BindingContext = editTimerViewModel = new EditTimerViewModel();

@@ -69,21 +69,21 @@ namespace ArcheryTimers.Tests
         {
             var list = RootPage<Views.TimersPage>();
             var viewModel = Run(() => (TimersViewModel)list.BindingContext);
-            WaitUntil(() => viewModel.MyTimers.Count == 4 && Launcher.ShownPage is Views.SettingsRequestLogConsent);
+            WaitUntil(() => viewModel.MyTimers.Count == 4 && Launcher.ShownPage is Views.SettingsRequestLogConsent, what: () => $"{viewModel.MyTimers.Count} timers");
             Run(() => Shell.Current.GoToAsync(".."));
             WaitUntil(() => Launcher.ShownPage == list);
             return viewModel;
         }
 
         /// <summary>Waits until the condition, checked on the main looper, holds.</summary>
-        public void WaitUntil(Func<bool> condition, int timeoutMs = 10000)
+        public void WaitUntil(Func<bool> condition, int timeoutMs = 10000, Func<string> what = null)
         {
             var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMs);
             while (!Run(condition))
             {
                 if (DateTime.UtcNow > deadline)
                 {
-                    throw new TimeoutException($"The app did not reach the expected state; it shows {Launcher.ShownPage}.");
+                    throw new TimeoutException($"The app did not reach the expected state; it shows {Launcher.ShownPage} {(what == null ? "" : Run(what))}.");
                 }
 
                 Thread.Sleep(20);
@@ -93,8 +93,13 @@ namespace ArcheryTimers.Tests
         public void Dispose()
         {
             Launcher.Pause();
-            // What the app still has queued ends with its process: let it run out, then drop it.
+            // What the app still has queued ends with its process: let it run out (sleep leaves a
+            // running timer for the list, which reloads), then drop it, so none of it reaches the
+            // next launch's data.
             Thread.Sleep(300);
+            var list = RootPage<Views.TimersPage>().BindingContext as TimersViewModel;
+            SpinWait.SpinUntil(() => Run(() => !(Shell.Current?.CurrentPage is Views.DisplayTimerPage) && list?.IsBusy != true), 5000);
+            Thread.Sleep(200);
             EndProcessState();
         }
 

@@ -68,10 +68,12 @@ namespace ArcheryTimers.Tests
             app.Run(() => vm.PlayCommand.Execute(null));
             app.WaitUntil(() => !vm.IsPlayButtonVisible && page.FindByName<Button>("PauseButton").IsVisible);
             WaitFor(vm, "00:02");
-            Assert.Equal(("WORK", "00:01", "00:02"), app.Run(() => (vm.CurrentTimer.Name, vm.ElapsedTimeDisplayUI, vm.RemainingTimeDisplayUI)));
+            Assert.Equal(("WORK", "00:01", "00:02", Color.LightGreen), app.Run(() => (vm.CurrentTimer.Name, vm.ElapsedTimeDisplayUI, vm.RemainingTimeDisplayUI, vm.StepColor)));
             WaitFor(vm, "FINISH");
 
             Assert.Equal(("00:00", 3, true), app.Run(() => (vm.RemainingTimeDisplayUI, vm.OverallProgressCounterUI, vm.IsPlayButtonVisible)));
+            var gauge = app.Run(() => page.FindByName<Syncfusion.SfGauge.XForms.SfCircularGauge>("ProgressGauge").Scales[0]);
+            Assert.Equal((3d, 3d), app.Run(() => (gauge.EndValue, gauge.Pointers[0].Value)));
             Assert.InRange(player.PlayCount - whistles, 2, 4);
             Assert.Equal(new[] { "READY", "WORK", "END" }, scrolledTo.Distinct());
         }

@@ -137,8 +137,6 @@ namespace AndroidX.Core.View
 
         public static class Type
         {
-            public static int StatusBars() => 1;
-
             public static int NavigationBars() => 2;
         }
     }

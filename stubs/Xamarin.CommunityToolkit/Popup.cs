@@ -42,17 +42,12 @@ namespace Xamarin.CommunityToolkit.UI.Views
 
         public bool IsLightDismissEnabled { get; set; } = true;
 
-        public event EventHandler Dismissed;
-
         internal Task<object> Result => _result.Task;
 
         public void Dismiss(object result)
         {
             Shown.Remove(this);
-            if (_result.TrySetResult(result))
-            {
-                Dismissed?.Invoke(this, EventArgs.Empty);
-            }
+            _result.TrySetResult(result);
         }
 
         /// <summary>A tap outside the popup: dismisses it with GetLightDismissResult when allowed.</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,12 +23,30 @@ namespace ArcheryTimers.Tests
     /// </summary>
     public sealed class AppSession : IDisposable
     {
+        static readonly List<string> Homes = new List<string>();
+
+        static AppSession() => AppDomain.CurrentDomain.ProcessExit += (_, __) => Homes.ForEach(home =>
+        {
+            try
+            {
+                Directory.Delete(home, true);
+            }
+            catch (IOException)
+            {
+            }
+        });
+
         public AppSession(string home = null)
         {
             Launcher.StartLooperThread();
             Launcher = new Launcher(typeof(Droid.MainActivity).Assembly);
             EndProcessState();
-            Home = home ?? Directory.CreateTempSubdirectory("archerytimers-").FullName;
+            if (home == null)
+            {
+                Homes.Add(home = Directory.CreateTempSubdirectory("archerytimers-").FullName);
+            }
+
+            Home = home;
             Environment.SetEnvironmentVariable("HOME", Home);
             Launcher.Launch();
         }

@@ -1,16 +1,19 @@
 // Stand-in for Xamarin.Forms.Platform.Android (the renderers' platform, which needs an Android
 // device). Forms.Init installs headless platform services: the main thread is the main looper,
 // with its timers and animation ticker, the app's assemblies, a plain text measure and
-// RuntimePlatform "Android". Nothing is drawn.
+// RuntimePlatform "Android". As ReactiveUI's Android build does, RxApp.MainThreadScheduler posts to
+// the main looper. Nothing is drawn.
 using System;
 using System.IO;
 using System.Linq;
+using System.Reactive.Concurrency;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.OS;
+using ReactiveUI;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms
@@ -32,6 +35,8 @@ namespace Xamarin.Forms
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, HeadlessSystemResources>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
+            // Init runs on the main looper, whose synchronization context posts to it.
+            RxApp.MainThreadScheduler = new SynchronizationContextScheduler(SynchronizationContext.Current);
         }
 
         sealed class HeadlessDeviceInfo : DeviceInfo

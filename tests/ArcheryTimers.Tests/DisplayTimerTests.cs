@@ -147,6 +147,22 @@ namespace ArcheryTimers.Tests
         }
 
         [Fact]
+        public void UnlockingWithTheLockIconStaysUnlockedAfterSleepAndResume()
+        {
+            var (page, vm) = Open(Timer(new MyTimerGroup(1, 1, "A", new List<MyTimerStep> { Step("One", 30) })));
+            app.Run(() => vm.PlayCommand.Execute(null));
+            WaitFor(vm, "00:29");
+            app.Run(() => vm.LockCommand.Execute(null));
+            app.Run(() => Ui.Click(page.FindByName<Button>("LockTwoButton")));
+
+            app.Launcher.Pause();
+            app.WaitUntil(() => Shell.Current.CurrentPage is TimersPage);
+            app.Launcher.Resume();
+            app.WaitUntil(() => Shell.Current.CurrentPage is DisplayTimerPage shown && shown != page && Preferences.Get("MyTimerId", 0) == -1);
+            Assert.False(app.Run(() => ((DisplayTimerPage)Shell.Current.CurrentPage).displayTimerViewModel.IsLocked));
+        }
+
+        [Fact]
         public void EditLeavesForTheListWhichOpensTheEditorOnThisTimer()
         {
             var (_, vm) = Open(Timer(new MyTimerGroup(1, 1, "A", new List<MyTimerStep> { Step("One", 30) })));

@@ -100,6 +100,26 @@ namespace ArcheryTimers.Tests
         }
 
         [Fact]
+        public void AStepsDurationTypedKeyByKeyIsStoredAndATypoChangesNothing()
+        {
+            var (editor, vm) = Edit(list.MyTimers[0]);
+            var step = app.Run(() => vm.TimerGroups[0].TimerSteps[0]);
+            app.Run(() =>
+            {
+                var box = Ui.Find<Entry>(Template(editor.FindByName<CollectionView>("TimersCollectionView").ItemTemplate, step), e => e.Placeholder == "mm:ss");
+                box.Text = "1";
+                foreach (var key in ":05")
+                {
+                    box.Text += key;
+                }
+
+                Assert.Equal((65, "01:05"), (step.Duration, box.Text));
+                box.Text += "x";
+                Assert.Equal(65, step.Duration);
+            });
+        }
+
+        [Fact]
         public void SaveNeedsANameAndAGroup()
         {
             var (editor, vm) = Edit(list.MyTimers[0]);

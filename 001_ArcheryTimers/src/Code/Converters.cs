@@ -24,7 +24,7 @@ namespace ArcheryTimers.Code
             {
                 if (!int.TryParse(part, NumberStyles.Integer, culture, out var number))
                 {
-                    return 0;
+                    return Binding.DoNothing;
                 }
 
                 seconds = seconds * 60 + number;

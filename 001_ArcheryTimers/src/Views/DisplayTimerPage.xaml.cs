@@ -335,6 +335,7 @@ namespace ArcheryTimers.Views
         {
 
             displayTimerViewModel.IsLocked = false;
+            Preferences.Set("IsLocked", false);
         }
 
         #endregion

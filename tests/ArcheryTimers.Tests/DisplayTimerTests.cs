@@ -115,6 +115,20 @@ namespace ArcheryTimers.Tests
         }
 
         [Fact]
+        public void APauseTappedInTheLastSecondDoesNotHoldTheNextRun()
+        {
+            var (_, vm) = Open(Timer(new MyTimerGroup(1, 1, "A", new List<MyTimerStep> { Step("One", 2) })));
+            app.Run(() => vm.PlayCommand.Execute(null));
+            WaitFor(vm, "00:01");
+            app.Run(() => vm.JobPauseCommand.Execute(null));
+            WaitFor(vm, "FINISH");
+
+            app.Run(() => vm.PlayCommand.Execute(null));
+            WaitFor(vm, "00:01");
+            WaitFor(vm, "FINISH");
+        }
+
+        [Fact]
         public void SleepSavesThePositionAndResumeContinuesWhereTheTimeSinceSleepPutsIt()
         {
             var (_, vm) = Open(Timer(new MyTimerGroup(1, 1, "A", new List<MyTimerStep> { Step("One", 30), Step("Two", 30) })));

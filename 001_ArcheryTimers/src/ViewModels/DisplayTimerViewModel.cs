@@ -535,7 +535,8 @@ namespace ArcheryTimers.ViewModels
 
             // Starts the job when it is not running or when a different timer is shown than last
             // time. A timer change also clears the resume flag, so the next run starts from the
-            // beginning.
+            // beginning. A pause that the last run ended before reading is cleared, so it does
+            // not hold the new run.
             if (!IsMyTimerRunning(job) | MyTimer.Id != _previousItemId)
             {
                 if (MyTimer.Id != _previousItemId)
@@ -545,6 +546,7 @@ namespace ArcheryTimers.ViewModels
                 }
 
                 job.SetParameter("_isJobCancelled", false);
+                job.SetParameter("_isJobPaused", false);
                 job.SetParameter("MyTimerGroups", MyTimerGroups);
 
                 IsPlayButtonVisible = false;

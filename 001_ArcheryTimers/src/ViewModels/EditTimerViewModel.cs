@@ -41,9 +41,9 @@ namespace ArcheryTimers.ViewModels
             AdTapped = new Command(OnAdTapped);
 
             this.PropertyChanged +=
-                (_, __) => SaveCommand.ChangeCanExecute();
+                (_, __) => { SaveCommand.ChangeCanExecute(); SaveAndPlayCommand.ChangeCanExecute(); };
             // Save depends on the timer's name too, which changes on the timer, not on this view model.
-            this.WhenAnyValue(vm => vm.MyTimer.Name).Subscribe(_ => SaveCommand.ChangeCanExecute());
+            this.WhenAnyValue(vm => vm.MyTimer.Name).Subscribe(_ => { SaveCommand.ChangeCanExecute(); SaveAndPlayCommand.ChangeCanExecute(); });
         }
 
         private void OnAdTapped()

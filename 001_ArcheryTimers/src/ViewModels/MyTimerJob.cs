@@ -175,8 +175,15 @@ namespace ArcheryTimers.ViewModels
                                                     // previously stored ProgressStepCounter & ProgressLastStepCounter
                                                 }
 
-                                                // Wait for cancellation or next second
-                                                await Task.Delay(1000, cancelToken).ConfigureAwait(false);
+                                                // Wait for cancellation or next second; a cancellation ends the wait early
+                                                // and is handled at the next cancellation check
+                                                try
+                                                {
+                                                    await Task.Delay(1000, cancelToken).ConfigureAwait(false);
+                                                }
+                                                catch (TaskCanceledException)
+                                                {
+                                                }
                                             }
 
                                             if (isRestart) break;

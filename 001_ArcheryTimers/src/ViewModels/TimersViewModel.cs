@@ -155,6 +155,7 @@ namespace ArcheryTimers.ViewModels
             IsBusy = true;
             if (myTimer == null)
             {
+                IsBusy = false;
                 return;
             }
             _isDataChange = true;
@@ -228,7 +229,7 @@ namespace ArcheryTimers.ViewModels
             {  // Needs to be thread safe
 
                 // Only ask Log Consent if new install or upgrade by VersionTracker
-                if (!Analytics.IsEnabledAsync().Result
+                if (!await Analytics.IsEnabledAsync()
                     && VersionTracking.IsFirstLaunchForCurrentVersion
                     && !_isLogConsentShown)
                 {

@@ -21,7 +21,7 @@ namespace ArcheryTimers.Views
             DependencyService.Get<Code.IStatusBarStyleManager>().SetColoredStatusBar("#FF005a00", false);
         }
 
-        private void ButtonCancel_OnClicked(object sender, EventArgs e)
+        private async void ButtonCancel_OnClicked(object sender, EventArgs e)
         {
             // Set while a close is being handled, so a tap arriving meanwhile returns without
             // acting.
@@ -34,7 +34,7 @@ namespace ArcheryTimers.Views
             // Pops only when a modal is on the stack; otherwise the tap does nothing.
             if (Navigation.ModalStack.Count > 0)
             {
-                Navigation.PopModalAsync();
+                await Navigation.PopModalAsync();
             }
 
             disable = false;

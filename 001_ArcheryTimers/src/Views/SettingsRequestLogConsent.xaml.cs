@@ -79,14 +79,14 @@ namespace ArcheryTimers.Views
             // navigation fails.
             await Analytics.SetEnabledAsync(true);
 
-            await Shell.Current.GoToAsync("..");
+            NavigateBack();
         }
 
         private async void DontAllowButton_OnClicked(object sender, EventArgs e)
         {
             await Analytics.SetEnabledAsync(false);
 
-            await Shell.Current.GoToAsync("..");
+            NavigateBack();
         }
     }
 }

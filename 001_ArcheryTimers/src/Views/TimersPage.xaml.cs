@@ -115,6 +115,9 @@ namespace ArcheryTimers.Views
 
             if (_showAds)
             {
+                // The row may have been collapsed on an appearance while ads were off.
+                AdRowDefinition.Height = GridLength.Auto;
+
                 // Ads may have been switched on after construction; InitAds only builds the views
                 // once, while the label is still null.
                 if (_advertisement == null)

@@ -42,169 +42,169 @@ namespace ArcheryTimers.Views {
             /// object.
             /// </summary>
             internal object LoadDataTemplate() {
-                var __rootElement = new Grid();
-                __rootElement.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(5D, 0D, 5D, 0D));
+                var cardGrid = new Grid();
+                cardGrid.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(5D, 0D, 5D, 0D));
                 // The height follows the collection view's own Height, not the item's data, so
                 // every card resizes when the list is resized. If no converter named
                 // HeightConverter is found, the converter is null and the raw list height is used.
                 var heightBinding = new Binding("Height", BindingMode.Default, FindResource("HeightConverter") as IValueConverter, null, null, page.DisplayTimersCollectionView);
-                __rootElement.SetBinding(VisualElement.HeightRequestProperty, heightBinding);
-                __rootElement.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-                __rootElement.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
+                cardGrid.SetBinding(VisualElement.HeightRequestProperty, heightBinding);
+                cardGrid.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+                cardGrid.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
                 
                 // The frame carries the step colour and the rounded border. Zero margin and
                 // padding let the colour fill the whole card inside the root's 5-unit side
                 // padding.
-                var __frame1 = new Xamarin.Forms.Frame();
-                __frame1.SetValue(View.MarginProperty, new Thickness(0D));
-                __frame1.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(0D));
+                var stepFrame = new Xamarin.Forms.Frame();
+                stepFrame.SetValue(View.MarginProperty, new Thickness(0D));
+                stepFrame.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(0D));
                 // Bound to the item's StepColor, so the background follows the step; the labels
                 // bind StepTextColor so the text keeps its contrast against that colour.
-                __frame1.SetBinding(VisualElement.BackgroundColorProperty, "StepColor");
-                __frame1.SetValue(Frame.BorderColorProperty, Color.DimGray);
-                __frame1.SetValue(Frame.CornerRadiusProperty, 15F);
-                __frame1.SetValue(Frame.HasShadowProperty, false);
-                __frame1.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-                __frame1.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
+                stepFrame.SetBinding(VisualElement.BackgroundColorProperty, "StepColor");
+                stepFrame.SetValue(Frame.BorderColorProperty, Color.DimGray);
+                stepFrame.SetValue(Frame.CornerRadiusProperty, 15F);
+                stepFrame.SetValue(Frame.HasShadowProperty, false);
+                stepFrame.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+                stepFrame.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
                 
-                var tapGestureRecognizer1 = new TapGestureRecognizer();
+                var skipTapGesture = new TapGestureRecognizer();
                 // The tap command lives on DisplayTimerViewModel, not on the step, so the binding
                 // walks up the tree to the first ancestor whose binding context has that type; if
                 // no such ancestor exists the command stays unset and taps do nothing.
                 var commandSource = new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(global::ArcheryTimers.ViewModels.DisplayTimerViewModel));
-                tapGestureRecognizer1.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("MyTimerStepSkipSingleTapped", source: commandSource));
+                skipTapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("MyTimerStepSkipSingleTapped", source: commandSource));
                 // The "." path passes the step item itself as the parameter, so the skip command
                 // knows which step was tapped.
-                tapGestureRecognizer1.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
-                tapGestureRecognizer1.SetValue(TapGestureRecognizer.NumberOfTapsRequiredProperty, 1);
-                __frame1.GestureRecognizers.Add(tapGestureRecognizer1);
+                skipTapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+                skipTapGesture.SetValue(TapGestureRecognizer.NumberOfTapsRequiredProperty, 1);
+                stepFrame.GestureRecognizers.Add(skipTapGesture);
                 
-                var __grid2 = new Grid();
-                __grid2.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(0D, 0D, 0D, 0D));
-                __grid2.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-                __grid2.SetValue(Grid.RowSpacingProperty, 0D);
-                __grid2.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
+                var stepGrid = new Grid();
+                stepGrid.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(0D, 0D, 0D, 0D));
+                stepGrid.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+                stepGrid.SetValue(Grid.RowSpacingProperty, 0D);
+                stepGrid.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
                 // Rows 0 and 2 size to their labels, and rows 1 and 3 split the space left over
                 // equally. Example: on a 200-unit card with two 20-unit Auto rows, rows 1 and 3
                 // get 80 each.
-                var __rowdefinition1 = new RowDefinition();
-                __rowdefinition1.SetValue(RowDefinition.HeightProperty, new GridLengthTypeConverter().ConvertFromInvariantString("Auto"));
-                __grid2.RowDefinitions.Add(__rowdefinition1);
-                var __rowdefinition2 = new RowDefinition();
-                __rowdefinition2.SetValue(RowDefinition.HeightProperty, new GridLengthTypeConverter().ConvertFromInvariantString("*"));
-                __grid2.RowDefinitions.Add(__rowdefinition2);
-                var __rowdefinition3 = new RowDefinition();
-                __rowdefinition3.SetValue(RowDefinition.HeightProperty, new GridLengthTypeConverter().ConvertFromInvariantString("Auto"));
-                __grid2.RowDefinitions.Add(__rowdefinition3);
-                var __rowdefinition4 = new RowDefinition();
-                __rowdefinition4.SetValue(RowDefinition.HeightProperty, new GridLengthTypeConverter().ConvertFromInvariantString("*"));
-                __grid2.RowDefinitions.Add(__rowdefinition4);
+                var topRow = new RowDefinition();
+                topRow.SetValue(RowDefinition.HeightProperty, new GridLengthTypeConverter().ConvertFromInvariantString("Auto"));
+                stepGrid.RowDefinitions.Add(topRow);
+                var nameRow = new RowDefinition();
+                nameRow.SetValue(RowDefinition.HeightProperty, new GridLengthTypeConverter().ConvertFromInvariantString("*"));
+                stepGrid.RowDefinitions.Add(nameRow);
+                var durationRow = new RowDefinition();
+                durationRow.SetValue(RowDefinition.HeightProperty, new GridLengthTypeConverter().ConvertFromInvariantString("Auto"));
+                stepGrid.RowDefinitions.Add(durationRow);
+                var descriptionRow = new RowDefinition();
+                descriptionRow.SetValue(RowDefinition.HeightProperty, new GridLengthTypeConverter().ConvertFromInvariantString("*"));
+                stepGrid.RowDefinitions.Add(descriptionRow);
                 // The middle column is three times as wide as each side column. Example: on a
                 // 250-unit grid the columns are 50, 150 and 50.
-                var __columndefinition5 = new ColumnDefinition();
-                __columndefinition5.SetValue(ColumnDefinition.WidthProperty, new GridLengthTypeConverter().ConvertFromInvariantString("*"));
-                __grid2.ColumnDefinitions.Add(__columndefinition5);
-                var __columndefinition6 = new ColumnDefinition();
-                __columndefinition6.SetValue(ColumnDefinition.WidthProperty, new GridLengthTypeConverter().ConvertFromInvariantString("3*"));
-                __grid2.ColumnDefinitions.Add(__columndefinition6);
-                var __columndefinition7 = new ColumnDefinition();
-                __columndefinition7.SetValue(ColumnDefinition.WidthProperty, new GridLengthTypeConverter().ConvertFromInvariantString("*"));
-                __grid2.ColumnDefinitions.Add(__columndefinition7);
+                var leftColumn = new ColumnDefinition();
+                leftColumn.SetValue(ColumnDefinition.WidthProperty, new GridLengthTypeConverter().ConvertFromInvariantString("*"));
+                stepGrid.ColumnDefinitions.Add(leftColumn);
+                var middleColumn = new ColumnDefinition();
+                middleColumn.SetValue(ColumnDefinition.WidthProperty, new GridLengthTypeConverter().ConvertFromInvariantString("3*"));
+                stepGrid.ColumnDefinitions.Add(middleColumn);
+                var rightColumn = new ColumnDefinition();
+                rightColumn.SetValue(ColumnDefinition.WidthProperty, new GridLengthTypeConverter().ConvertFromInvariantString("*"));
+                stepGrid.ColumnDefinitions.Add(rightColumn);
                 
                 // Set count sits in the top-right cell, right-aligned, with a 10-unit right margin
                 // to clear the frame's rounded corner.
-                var __label8 = new Label();
-                __label8.SetValue(Grid.RowProperty, 0);
-                __label8.SetValue(Grid.ColumnProperty, 2);
-                __label8.SetValue(View.MarginProperty, new Thickness(0D, 5D, 10D, 0D));
-                __label8.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, 10D);
-                __label8.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-                __label8.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("End"));
-                __label8.SetBinding(global::Xamarin.Forms.Label.TextProperty, "SetCount");
-                __label8.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, "StepTextColor");
-                __grid2.Children.Add(__label8);
+                var setCountLabel = new Label();
+                setCountLabel.SetValue(Grid.RowProperty, 0);
+                setCountLabel.SetValue(Grid.ColumnProperty, 2);
+                setCountLabel.SetValue(View.MarginProperty, new Thickness(0D, 5D, 10D, 0D));
+                setCountLabel.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, 10D);
+                setCountLabel.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+                setCountLabel.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("End"));
+                setCountLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, "SetCount");
+                setCountLabel.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, "StepTextColor");
+                stepGrid.Children.Add(setCountLabel);
                 
                 // Elapsed time sits in the top-left cell with a 10-unit left margin, for the same
                 // corner clearance.
-                var __label9 = new Label();
-                __label9.SetValue(Grid.RowProperty, 0);
-                __label9.SetValue(Grid.ColumnProperty, 0);
-                __label9.SetValue(View.MarginProperty, new Thickness(10D, 5D, 0D, 0D));
-                __label9.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, 10D);
-                __label9.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-                __label9.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Start"));
-                __label9.SetBinding(global::Xamarin.Forms.Label.TextProperty, "ElapsedTime");
-                __label9.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, "StepTextColor");
-                __grid2.Children.Add(__label9);
+                var elapsedTimeLabel = new Label();
+                elapsedTimeLabel.SetValue(Grid.RowProperty, 0);
+                elapsedTimeLabel.SetValue(Grid.ColumnProperty, 0);
+                elapsedTimeLabel.SetValue(View.MarginProperty, new Thickness(10D, 5D, 0D, 0D));
+                elapsedTimeLabel.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, 10D);
+                elapsedTimeLabel.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+                elapsedTimeLabel.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Start"));
+                elapsedTimeLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, "ElapsedTime");
+                elapsedTimeLabel.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, "StepTextColor");
+                stepGrid.Children.Add(elapsedTimeLabel);
                 
                 // The set name takes the wide middle top cell and truncates at the tail, so a long
                 // name cannot push the row taller or overlap the side labels.
-                var __label10 = new Label();
-                __label10.SetValue(Grid.RowProperty, 0);
-                __label10.SetValue(Grid.ColumnProperty, 1);
-                __label10.SetValue(View.MarginProperty, new Thickness(5D, 0D, 5D, 0D));
-                __label10.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, 16D);
-                __label10.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-                __label10.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
-                __label10.SetValue(Label.LineBreakModeProperty, global::Xamarin.Forms.LineBreakMode.TailTruncation);
-                __label10.SetBinding(global::Xamarin.Forms.Label.TextProperty, "SetName");
-                __label10.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, "StepTextColor");
-                __label10.SetValue(Label.VerticalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
-                __grid2.Children.Add(__label10);
+                var setNameLabel = new Label();
+                setNameLabel.SetValue(Grid.RowProperty, 0);
+                setNameLabel.SetValue(Grid.ColumnProperty, 1);
+                setNameLabel.SetValue(View.MarginProperty, new Thickness(5D, 0D, 5D, 0D));
+                setNameLabel.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, 16D);
+                setNameLabel.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+                setNameLabel.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
+                setNameLabel.SetValue(Label.LineBreakModeProperty, global::Xamarin.Forms.LineBreakMode.TailTruncation);
+                setNameLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, "SetName");
+                setNameLabel.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, "StepTextColor");
+                setNameLabel.SetValue(Label.VerticalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
+                stepGrid.Children.Add(setNameLabel);
                 
                 // The step name spans all three columns of the first star row. AutoLabel is given
                 // a font size range of 16 to 40 through its own properties; the tail truncation
                 // still applies if the text does not fit.
-                var __label11 = new global::ArcheryTimers.Code.AutoLabel();
-                __label11.SetValue(Grid.RowProperty, 1);
-                __label11.SetValue(Grid.ColumnProperty, 0);
-                __label11.SetValue(Grid.ColumnSpanProperty, 3);
-                __label11.SetValue(View.MarginProperty, new Thickness(5D, 0D, 5D, 0D));
-                __label11.SetValue(Label.FontAttributesProperty, new global::Xamarin.Forms.FontAttributesConverter().ConvertFromInvariantString("Bold"));
-                __label11.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-                __label11.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
-                __label11.SetValue(Label.LineBreakModeProperty, global::Xamarin.Forms.LineBreakMode.TailTruncation);
-                __label11.SetValue(global::ArcheryTimers.Code.AutoLabel.MaxFontSizeProperty, 40D);
-                __label11.SetValue(global::ArcheryTimers.Code.AutoLabel.MinFontSizeProperty, 16D);
-                __label11.SetBinding(global::Xamarin.Forms.Label.TextProperty, "Name");
-                __label11.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, "StepTextColor");
-                __label11.SetValue(Label.VerticalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
-                __grid2.Children.Add(__label11);
+                var nameLabel = new global::ArcheryTimers.Code.AutoLabel();
+                nameLabel.SetValue(Grid.RowProperty, 1);
+                nameLabel.SetValue(Grid.ColumnProperty, 0);
+                nameLabel.SetValue(Grid.ColumnSpanProperty, 3);
+                nameLabel.SetValue(View.MarginProperty, new Thickness(5D, 0D, 5D, 0D));
+                nameLabel.SetValue(Label.FontAttributesProperty, new global::Xamarin.Forms.FontAttributesConverter().ConvertFromInvariantString("Bold"));
+                nameLabel.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+                nameLabel.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
+                nameLabel.SetValue(Label.LineBreakModeProperty, global::Xamarin.Forms.LineBreakMode.TailTruncation);
+                nameLabel.SetValue(global::ArcheryTimers.Code.AutoLabel.MaxFontSizeProperty, 40D);
+                nameLabel.SetValue(global::ArcheryTimers.Code.AutoLabel.MinFontSizeProperty, 16D);
+                nameLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, "Name");
+                nameLabel.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, "StepTextColor");
+                nameLabel.SetValue(Label.VerticalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
+                stepGrid.Children.Add(nameLabel);
                 
                 // Duration sits only in the middle column of the second Auto row, so it keeps its
                 // width and stays centred under the step name.
-                var __label12 = new Label();
-                __label12.SetValue(Grid.RowProperty, 2);
-                __label12.SetValue(Grid.ColumnProperty, 1);
-                __label12.SetValue(Label.FontAttributesProperty, new global::Xamarin.Forms.FontAttributesConverter().ConvertFromInvariantString("Bold"));
-                __label12.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, 16D);
-                __label12.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-                __label12.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
-                __label12.SetBinding(global::Xamarin.Forms.Label.TextProperty, "Duration");
-                __label12.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, "StepTextColor");
-                __grid2.Children.Add(__label12);
+                var durationLabel = new Label();
+                durationLabel.SetValue(Grid.RowProperty, 2);
+                durationLabel.SetValue(Grid.ColumnProperty, 1);
+                durationLabel.SetValue(Label.FontAttributesProperty, new global::Xamarin.Forms.FontAttributesConverter().ConvertFromInvariantString("Bold"));
+                durationLabel.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, 16D);
+                durationLabel.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+                durationLabel.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
+                durationLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, "Duration");
+                durationLabel.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, "StepTextColor");
+                stepGrid.Children.Add(durationLabel);
                 
                 // The description spans the full width of the last star row and wraps by word. Its
                 // text starts at the top of that row, so extra height is left as space below it.
-                var __label13 = new Label();
-                __label13.SetValue(Grid.RowProperty, 3);
-                __label13.SetValue(Grid.ColumnProperty, 0);
-                __label13.SetValue(Grid.ColumnSpanProperty, 3);
-                __label13.SetValue(Label.PaddingProperty, new Thickness(5D, 0D, 5D, 0D));
-                __label13.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, 14D);
-                __label13.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-                __label13.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
-                __label13.SetValue(Label.LineBreakModeProperty, global::Xamarin.Forms.LineBreakMode.WordWrap);
-                __label13.SetBinding(global::Xamarin.Forms.Label.TextProperty, "Description");
-                __label13.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, "StepTextColor");
-                __label13.SetValue(Label.VerticalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Start"));
-                __grid2.Children.Add(__label13);
+                var descriptionLabel = new Label();
+                descriptionLabel.SetValue(Grid.RowProperty, 3);
+                descriptionLabel.SetValue(Grid.ColumnProperty, 0);
+                descriptionLabel.SetValue(Grid.ColumnSpanProperty, 3);
+                descriptionLabel.SetValue(Label.PaddingProperty, new Thickness(5D, 0D, 5D, 0D));
+                descriptionLabel.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, 14D);
+                descriptionLabel.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
+                descriptionLabel.SetValue(Label.HorizontalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Center"));
+                descriptionLabel.SetValue(Label.LineBreakModeProperty, global::Xamarin.Forms.LineBreakMode.WordWrap);
+                descriptionLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, "Description");
+                descriptionLabel.SetBinding(global::Xamarin.Forms.Label.TextColorProperty, "StepTextColor");
+                descriptionLabel.SetValue(Label.VerticalTextAlignmentProperty, new global::Xamarin.Forms.TextAlignmentConverter().ConvertFromInvariantString("Start"));
+                stepGrid.Children.Add(descriptionLabel);
                 
                 // The frame gets the inner grid as its content before being added to the root, so
                 // the tap recognizer on the frame covers every label.
-                __frame1.SetValue(ContentView.ContentProperty, __grid2);
-                __rootElement.Children.Add(__frame1);
-                return __rootElement;
+                stepFrame.SetValue(ContentView.ContentProperty, stepGrid);
+                cardGrid.Children.Add(stepFrame);
+                return cardGrid;
             }
         }
     }

@@ -4,7 +4,7 @@ namespace ArcheryTimers.Views
 {
 	public partial class EditTimerPage : ContentPage
 	{
-		private sealed partial class u
+		private sealed partial class SetFooterTemplate
 		{
 			/// <summary>
 			/// Builds a fresh header on every call, so the returned StackLayout is never shared
@@ -13,12 +13,12 @@ namespace ArcheryTimers.Views
 			/// </summary>
 			internal object LoadDataTemplate()
 			{
-				var row1 = new RowDefinition { Height = new GridLength(25) };
-				var row1e3 = new RowDefinition { Height = new GridLength(1) };
-				var row2 = new RowDefinition { Height = new GridLength(25) };
-				var col1e4 = new ColumnDefinition { Width = new GridLength(1) };
-				var col2 = new ColumnDefinition { Width = GridLength.Star };
-				var col1e3 = new ColumnDefinition { Width = new GridLength(1) };
+				var topRow = new RowDefinition { Height = new GridLength(25) };
+				var lineRow = new RowDefinition { Height = new GridLength(1) };
+				var bottomRow = new RowDefinition { Height = new GridLength(25) };
+				var leftLineColumn = new ColumnDefinition { Width = new GridLength(1) };
+				var middleColumn = new ColumnDefinition { Width = GridLength.Star };
+				var rightLineColumn = new ColumnDefinition { Width = new GridLength(1) };
 
 				var headerGrid = new Grid
 				{
@@ -26,30 +26,30 @@ namespace ArcheryTimers.Views
 					ColumnSpacing = 0.0,
 					RowSpacing = 0.0
 				};
-				headerGrid.RowDefinitions.Add(row1);
+				headerGrid.RowDefinitions.Add(topRow);
 				// This 1-unit row is the horizontal line; it sits between two 25-unit rows, giving
 				// a 51-unit header.
-				headerGrid.RowDefinitions.Add(row1e3);
-				headerGrid.RowDefinitions.Add(row2);
-				headerGrid.ColumnDefinitions.Add(col1e4);
-				headerGrid.ColumnDefinitions.Add(col2);
-				headerGrid.ColumnDefinitions.Add(col1e3);
+				headerGrid.RowDefinitions.Add(lineRow);
+				headerGrid.RowDefinitions.Add(bottomRow);
+				headerGrid.ColumnDefinitions.Add(leftLineColumn);
+				headerGrid.ColumnDefinitions.Add(middleColumn);
+				headerGrid.ColumnDefinitions.Add(rightLineColumn);
 
 				bool isIos = Device.RuntimePlatform == Device.iOS;
 
-				var frame1 = new Frame
+				var horizontalLine = new Frame
 				{
 					BackgroundColor = Color.DimGray,
 					HasShadow = false,
 					HorizontalOptions = LayoutOptions.FillAndExpand
 				};
-				Grid.SetRow(frame1, 1);
-				Grid.SetColumn(frame1, 0);
+				Grid.SetRow(horizontalLine, 1);
+				Grid.SetColumn(horizontalLine, 0);
 				// Spanning all three columns lets the horizontal line reach both vertical lines.
-				Grid.SetColumnSpan(frame1, 3);
-				headerGrid.Children.Add(frame1);
+				Grid.SetColumnSpan(horizontalLine, 3);
+				headerGrid.Children.Add(horizontalLine);
 
-				var frame1e3 = new Frame
+				var leftLine = new Frame
 				{
 					BackgroundColor = Color.DimGray,
 					HasShadow = false,
@@ -57,12 +57,12 @@ namespace ArcheryTimers.Views
 					TranslationX = isIos ? 3.0 : 0.0,
 					TranslationY = isIos ? 3.0 : 0.0
 				};
-				Grid.SetRow(frame1e3, 0);
-				Grid.SetRowSpan(frame1e3, 2);
-				Grid.SetColumn(frame1e3, 0);
-				headerGrid.Children.Add(frame1e3);
+				Grid.SetRow(leftLine, 0);
+				Grid.SetRowSpan(leftLine, 2);
+				Grid.SetColumn(leftLine, 0);
+				headerGrid.Children.Add(leftLine);
 
-				var frame2 = new Frame
+				var rightLine = new Frame
 				{
 					BackgroundColor = Color.DimGray,
 					HasShadow = false,
@@ -70,12 +70,12 @@ namespace ArcheryTimers.Views
 					TranslationX = isIos ? -3.0 : 0.0,
 					TranslationY = isIos ? 3.0 : 0.0
 				};
-				Grid.SetRow(frame2, 0);
-				Grid.SetRowSpan(frame2, 2);
-				Grid.SetColumn(frame2, 2);
-				headerGrid.Children.Add(frame2);
+				Grid.SetRow(rightLine, 0);
+				Grid.SetRowSpan(rightLine, 2);
+				Grid.SetColumn(rightLine, 2);
+				headerGrid.Children.Add(rightLine);
 
-				var label1 = new Label
+				var setEndLabel = new Label
 				{
 					Padding = new Thickness(10, 0, 0, 0),
 					FontSize = 12,
@@ -85,13 +85,13 @@ namespace ArcheryTimers.Views
 					TextColor = Color.Black,
 					VerticalTextAlignment = TextAlignment.Start
 				};
-				Grid.SetRow(label1, 1);
+				Grid.SetRow(setEndLabel, 1);
 				// The caption spans the line row and the row below, and is input-transparent so
 				// taps pass through it to the frames.
-				Grid.SetRowSpan(label1, 2);
-				Grid.SetColumn(label1, 1);
-				Grid.SetColumnSpan(label1, 2);
-				headerGrid.Children.Add(label1);
+				Grid.SetRowSpan(setEndLabel, 2);
+				Grid.SetColumn(setEndLabel, 1);
+				Grid.SetColumnSpan(setEndLabel, 2);
+				headerGrid.Children.Add(setEndLabel);
 
 				var stackLayout = new StackLayout();
 				stackLayout.Children.Add(headerGrid);

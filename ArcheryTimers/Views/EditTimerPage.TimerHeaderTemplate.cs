@@ -14,7 +14,7 @@ namespace ArcheryTimers.Views
 {
     public partial class EditTimerPage : ContentPage
     {
-        private sealed partial class q
+        private sealed partial class TimerHeaderTemplate
         {
             /// <summary>
             /// Builds the edit layout in code: one 6-row, 4-column grid inside a stack. Every

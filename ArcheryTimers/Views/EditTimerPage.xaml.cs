@@ -43,8 +43,8 @@ namespace ArcheryTimers.Views
             // of entries bound to that row's set.
             TimerGroupEntrySetList.ItemTemplate = new DataTemplate(CreateSetView);
             // The timer's own fields head the list, and each set ends with its Set End line.
-            TimersCollectionView.HeaderTemplate = new DataTemplate(new q { root = this }.LoadDataTemplate);
-            TimersCollectionView.GroupFooterTemplate = new DataTemplate(new u().LoadDataTemplate);
+            TimersCollectionView.HeaderTemplate = new DataTemplate(new TimerHeaderTemplate { root = this }.LoadDataTemplate);
+            TimersCollectionView.GroupFooterTemplate = new DataTemplate(new SetFooterTemplate().LoadDataTemplate);
             
             PropertyChanged += ContentPageBase_PropertyChanged;
 
@@ -248,7 +248,7 @@ namespace ArcheryTimers.Views
             }
         }
 
-        private sealed partial class q
+        private sealed partial class TimerHeaderTemplate
         {
             internal EditTimerPage root;
         }

@@ -33,18 +33,18 @@ namespace ArcheryTimers.Droid.Code
                 Crashes.TrackError(ex);
             }
             if (sSetting == "HideAndroidNavigationBar") {
-                new IDeviceAndroid().SetStatusBarVisibility(false);
+                new IDeviceAndroid().SetNavigationBarVisibility(false);
                 return;
             }
 
-            new IDeviceAndroid().SetStatusBarVisibility(true);
+            new IDeviceAndroid().SetNavigationBarVisibility(true);
         }
 
         /// <summary>
-        /// Despite its name, this toggles the navigation bar, not the status bar; it does nothing
-        /// when there is no current activity or window.
+        /// Shows or hides the navigation bar; it does nothing when there is no current activity or
+        /// window.
         /// </summary>
-        public void SetStatusBarVisibility(bool bShow)
+        public void SetNavigationBarVisibility(bool bShow)
         {
             try {
                 Activity nativeBase = Platform.CurrentActivity;

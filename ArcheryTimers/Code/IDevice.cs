@@ -5,6 +5,6 @@ namespace ArcheryTimers.Code
     /// </summary>
     public interface IDevice
     {
-        void SetStatusBarVisibility(bool bShow);
+        void SetNavigationBarVisibility(bool bShow);
     }
 }

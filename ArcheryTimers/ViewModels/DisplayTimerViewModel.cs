@@ -317,11 +317,11 @@ namespace ArcheryTimers.ViewModels
                     // row at or below resumeCounter is the step that was running. For example, a
                     // step starting at 100 with a duration of 30, resumed at 110, gives 30 - (110
                     // - 100) = 20 seconds left in that step.
-                    var x = MyTimerDisplays.Last(i => i.OverallProgressCounterId <= resumeCounter);
+                    var runningStep = MyTimerDisplays.Last(i => i.OverallProgressCounterId <= resumeCounter);
 
                     // The step counter is one-based, so it is the row index plus one.
-                    skipToProgressStepCounter = MyTimerDisplays.IndexOf(x) + 1;
-                    skipToProgressLastStepCounter = x.DurationInSeconds - (resumeCounter - x.OverallProgressCounterId);
+                    skipToProgressStepCounter = MyTimerDisplays.IndexOf(runningStep) + 1;
+                    skipToProgressLastStepCounter = runningStep.DurationInSeconds - (resumeCounter - runningStep.OverallProgressCounterId);
                 }
                 catch (Exception ex)
                 {
@@ -617,45 +617,45 @@ namespace ArcheryTimers.ViewModels
             StepColor = Color.FromHex(MyTimer.TimerColor);
             StepTextColor = Color.FromHex(MyTimer.TimerTextColor);
 
-            foreach (var x in MyTimerGroups)
+            foreach (var timerGroup in MyTimerGroups)
             {
-                var timerSteps = x.TimerSteps;
-                groupIndex = MyTimerGroups.IndexOf(x);
+                var timerSteps = timerGroup.TimerSteps;
+                groupIndex = MyTimerGroups.IndexOf(timerGroup);
 
-                if (x.SetCount == 0)
+                if (timerGroup.SetCount == 0)
                 {
-                    x.SetCount = 1;
+                    timerGroup.SetCount = 1;
                 }
 
                 // Each set repeats the group's steps RepCount times. A SetCount or RepCount of 0
                 // is stored back as 1, so every group shows at least once.
-                for (var a = 0; a < x.SetCount; a++)
+                for (var setIndex = 0; setIndex < timerGroup.SetCount; setIndex++)
                 {
                     if (firstOfAll)
                     {
                         TimerGroupSetCountDisplay = MyTimer.Name.ToUpper() ?? "";
                     }
 
-                    if (x.RepCount == 0)
+                    if (timerGroup.RepCount == 0)
                     {
-                        x.RepCount = 1;
+                        timerGroup.RepCount = 1;
                     }
 
                     var firstStepOfRep = true;
 
-                    for (var b = 0; b < x.RepCount; b++)
+                    for (var repIndex = 0; repIndex < timerGroup.RepCount; repIndex++)
                     {
-                        foreach (var y in timerSteps)
+                        foreach (var timerStep in timerSteps)
                         {
                             // Rest steps are kept only in the last rep of a set.
-                            if (y.StepType == (int) TimerStepType.StepRest && b != x.RepCount - 1)
+                            if (timerStep.StepType == (int) TimerStepType.StepRest && repIndex != timerGroup.RepCount - 1)
                             {
                                 continue;
                             }
 
                             // firstStepOfRep is reset per set and cleared once a big rest is
                             // added, so a big rest appears at most once per set.
-                            if (y.StepType == (int) TimerStepType.StepBigRest & firstStepOfRep == false)
+                            if (timerStep.StepType == (int) TimerStepType.StepBigRest & firstStepOfRep == false)
                             {
                                 continue;
                             }
@@ -664,14 +664,14 @@ namespace ArcheryTimers.ViewModels
                             {
                                 OverallProgressCounterId = OverallProgressCounter,
                                 ElapsedTime = TimeSpanToShortForm(TimeSpan.FromSeconds(OverallProgressCounter)) ?? "",
-                                Name = y.Name.ToUpper() ?? "",
-                                Description = y.Description,
-                                Duration = TimeSpanToShortForm(TimeSpan.FromSeconds(y.Duration)) ?? "",
-                                SetName = x.SetName ?? "",
-                                StepColor = Color.FromHex(y.StepColor),
-                                StepTextColor = Color.FromHex(y.StepTextColor),
-                                DurationInSeconds = y.Duration,
-                                SetCount = $"{groupIndex + 1}.{a + 1}.{b + 1}.{timerSteps.IndexOf(y)+1}",
+                                Name = timerStep.Name.ToUpper() ?? "",
+                                Description = timerStep.Description,
+                                Duration = TimeSpanToShortForm(TimeSpan.FromSeconds(timerStep.Duration)) ?? "",
+                                SetName = timerGroup.SetName ?? "",
+                                StepColor = Color.FromHex(timerStep.StepColor),
+                                StepTextColor = Color.FromHex(timerStep.StepTextColor),
+                                DurationInSeconds = timerStep.Duration,
+                                SetCount = $"{groupIndex + 1}.{setIndex + 1}.{repIndex + 1}.{timerSteps.IndexOf(timerStep)+1}",
                             });
                             
                             ProgressStepCounter++;
@@ -679,7 +679,7 @@ namespace ArcheryTimers.ViewModels
                             // Adds the step's duration in seconds to the running total. A duration
                             // of zero or less adds nothing, so that row shares its start id with
                             // the next row.
-                            for (var c = y.Duration; c > 0; c--)
+                            for (var second = timerStep.Duration; second > 0; second--)
                             {
                                 OverallProgressCounter++;
 
@@ -689,7 +689,7 @@ namespace ArcheryTimers.ViewModels
                                 }
                             }
 
-                            if (y.StepType == (int) TimerStepType.StepBigRest & firstStepOfRep)
+                            if (timerStep.StepType == (int) TimerStepType.StepBigRest & firstStepOfRep)
                             {
                                 firstStepOfRep = false;
                             }
@@ -761,11 +761,11 @@ namespace ArcheryTimers.ViewModels
         /// </summary>
         private static bool IsMyTimerRunning(JobInfo jobInfo)
         {
-            object containsKey = false;
+            object value = false;
 
             try
             {
-                jobInfo.Parameters.TryGetValue("_isMyTimerRunning", out containsKey);
+                jobInfo.Parameters.TryGetValue("_isMyTimerRunning", out value);
             }
             catch (Exception ex)
             {
@@ -774,9 +774,9 @@ namespace ArcheryTimers.ViewModels
 
             var result = false;
 
-            if (containsKey != null)
+            if (value != null)
             {
-                result = (bool) containsKey;
+                result = (bool) value;
             }
 
             return result;
@@ -787,11 +787,11 @@ namespace ArcheryTimers.ViewModels
         /// </summary>
         private static int GetOverallProgressCounter(JobInfo jobInfo)
         {
-            object containsKey = 0;
+            object value = 0;
 
             try
             {
-                jobInfo.Parameters.TryGetValue("_overallProgressCounter", out containsKey);
+                jobInfo.Parameters.TryGetValue("_overallProgressCounter", out value);
             }
             catch (Exception ex)
             {
@@ -800,9 +800,9 @@ namespace ArcheryTimers.ViewModels
 
             var result = 0;
 
-            if (containsKey != null)
+            if (value != null)
             {
-                result = (int) containsKey;
+                result = (int) value;
             }
 
             return result;
@@ -810,11 +810,11 @@ namespace ArcheryTimers.ViewModels
 
         private static bool IsResumeJob(JobInfo jobInfo)
         {
-            object containsKey = false;
+            object value = false;
 
             try
             {
-                jobInfo.Parameters.TryGetValue("_isResumeJob", out containsKey);
+                jobInfo.Parameters.TryGetValue("_isResumeJob", out value);
             }
             catch (Exception ex)
             {
@@ -823,9 +823,9 @@ namespace ArcheryTimers.ViewModels
 
             var result = false;
 
-            if (containsKey != null)
+            if (value != null)
             {
-                result = (bool) containsKey;
+                result = (bool) value;
             }
 
             return result;

@@ -36,7 +36,7 @@ namespace ArcheryTimers.Views
         /// <summary>
         /// Follows the view model's lock.
         /// </summary>
-        public bool IsEditable { get; set; }
+        public bool IsLocked { get; set; }
 
         #region Constructor
 
@@ -117,7 +117,7 @@ namespace ArcheryTimers.Views
             displayTimerViewModel.ObservableForProperty(vm => vm.IsLocked)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Select(x => x.Value)
-                .Subscribe(isLocked => IsEditable = isLocked)
+                .Subscribe(isLocked => IsLocked = isLocked)
                 .DisposeWith(disposables);
 
             displayTimerViewModel.ObservableForProperty(vm => vm.MyTimer)

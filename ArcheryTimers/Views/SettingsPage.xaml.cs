@@ -76,7 +76,7 @@ namespace ArcheryTimers.Views
             {
                 AndroidSettings.IsVisible = true;
                 // Detach the handler while restoring the saved choice, so that setting IsChecked
-                // here does not write the preference back or call SetStatusBarVisibility again.
+                // here does not write the preference back or call SetNavigationBarVisibility again.
                 AndroidNavigationBarRadioGroup.CheckedChanged -= AndroidNavigationBarRadioGroup_OnCheckedChanged;
                 // The default is "ShowAndroidNavigationBar". A stored value that matches neither
                 // option leaves both radio buttons as they are.
@@ -134,12 +134,12 @@ namespace ArcheryTimers.Views
             if (ShowAndroidNavigationBar.IsChecked == true)
             {
                 Preferences.Set("AndroidNavigationBarRadioGroup", "ShowAndroidNavigationBar");
-                DependencyService.Get<IDevice>().SetStatusBarVisibility(true);
+                DependencyService.Get<IDevice>().SetNavigationBarVisibility(true);
             }
             else if (HideAndroidNavigationBar.IsChecked == true)
             {
                 Preferences.Set("AndroidNavigationBarRadioGroup", "HideAndroidNavigationBar");
-                DependencyService.Get<IDevice>().SetStatusBarVisibility(false);
+                DependencyService.Get<IDevice>().SetNavigationBarVisibility(false);
             }
         }
 

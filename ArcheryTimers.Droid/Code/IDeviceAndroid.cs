@@ -54,7 +54,7 @@ namespace ArcheryTimers.Droid.Code
                 if (false == bShow) {
                     // API 30 and later use the insets controller; older versions fall back to the
                     // deprecated SystemUiVisibility flags.
-                    if ((int)Build.VERSION.SdkInt >= 30) {
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.R) {
                         if (nativeBase.Window != null) {
                             // Set it to Sticky Mode
                             WindowInsetsControllerCompat insetsController = ViewCompat.GetWindowInsetsController(nativeBase.Window.DecorView);
@@ -78,7 +78,7 @@ namespace ArcheryTimers.Droid.Code
                     }
                 }
                 else {
-                    if ((int)Build.VERSION.SdkInt >= 30) {
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.R) {
                         if (nativeBase.Window != null) {
                             WindowInsetsControllerCompat insetsController = ViewCompat.GetWindowInsetsController(nativeBase.Window.DecorView);
                             if (insetsController == null) {

@@ -14,7 +14,7 @@ namespace ArcheryTimers.Droid.Code
         public void SetColoredStatusBar(string hexColor, bool darkStatusBarTint)
         {
             // Status bar colouring needs API 21; earlier versions keep the system default.
-            if ((int)Build.VERSION.SdkInt < 21) {
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Lollipop) {
                 return;
             }
 
@@ -25,7 +25,7 @@ namespace ArcheryTimers.Droid.Code
             // ParseColor throws on a malformed hex string such as one without a leading '#'.
             window.SetStatusBarColor(AndroidGraphics.Color.ParseColor(hexColor));
 
-            if ((int)Build.VERSION.SdkInt >= 23) {
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M) {
                 // If you want dark icons for a bright status bar, use the following systemUi:
                 StatusBarVisibility systemUi = (StatusBarVisibility)SystemUiFlags.LightStatusBar;
                 // Assigning the whole value replaces every other system UI flag, so this also

@@ -54,7 +54,7 @@ namespace ArcheryTimers.Services
                     await AddTimerAsync(timer);
                 }
 
-                return await Task.FromResult(true);
+                return true;
             }
 
             public async Task<int> AddTimerAsync(MyTimer myTimer)
@@ -75,7 +75,7 @@ namespace ArcheryTimers.Services
                 dbRecord.MyTimerJson = json;
                 await _db.UpdateAsync(dbRecord);
 
-                return await Task.FromResult(dbRecord.Id);
+                return dbRecord.Id;
             }
 
             /// <summary>
@@ -94,7 +94,7 @@ namespace ArcheryTimers.Services
               
                 await _db.UpdateAsync(dbRecord);
 
-                return await Task.FromResult(myTimer.Id);
+                return myTimer.Id;
             }
 
             public async Task<bool> DeleteTimerAsync(int id)
@@ -104,7 +104,7 @@ namespace ArcheryTimers.Services
                 // Deleting an Id that does not exist removes nothing and still returns true.
                 await _db.DeleteAsync<MyTimerTable>(id);
 
-                return await Task.FromResult(true);
+                return true;
             }
 
             public async Task<MyTimer> GetTimerAsync(int id)
@@ -120,7 +120,7 @@ namespace ArcheryTimers.Services
                 // A row whose JSON is empty deserializes to null here.
                 timer = JsonConvert.DeserializeObject<MyTimer>(dbRecord.MyTimerJson);
 
-                return await Task.FromResult(timer);
+                return timer;
             }
             
             /// <summary>
@@ -153,7 +153,7 @@ namespace ArcheryTimers.Services
                     timers.Add(timer);
                 }
 
-                return await Task.FromResult(timers);
+                return timers;
             }
         }
     }

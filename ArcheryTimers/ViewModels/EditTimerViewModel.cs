@@ -150,7 +150,7 @@ namespace ArcheryTimers.ViewModels
                 id = await DataStore.UpdateTimerAsync(MyTimer);
                 Analytics.TrackEvent("EditTimerVM to UpdateTimer");
             }
-            return await Task.FromResult(id);
+            return id;
         }
 
         public int ItemId

@@ -63,9 +63,9 @@ namespace ArcheryTimers.ViewModels
                             {
                                 foreach (MyTimerStep step in myTimerSteps)
                                 {
-                                    if (step.StepType != 1 || repCounter == myTimerGroup.RepCount - 1)
+                                    if (step.StepType != StepType.Rest || repCounter == myTimerGroup.RepCount - 1)
                                     {
-                                        if (step.StepType != 2 || firstPass)
+                                        if (step.StepType != StepType.Ready || firstPass)
                                         {
                                             progressStepCounter++;
                                             // Do not change the ProgressStepCounter if this is a resume job.
@@ -83,7 +83,7 @@ namespace ArcheryTimers.ViewModels
                                                 {
                                                     // and subract out the total amount of time for that step
                                                     overallProgressCounter += step.Duration;
-                                                    if (step.StepType == 2 && firstPass)
+                                                    if (step.StepType == StepType.Ready && firstPass)
                                                         firstPass = false;
                                                     continue; // Need to break out of loop for proper counters
                                                 }
@@ -98,7 +98,7 @@ namespace ArcheryTimers.ViewModels
                                             {
                                                 // We need to track the Overall Progress to know where we are
                                                 overallProgressCounter += step.Duration;
-                                                if (step.StepType == 2 && firstPass)
+                                                if (step.StepType == StepType.Ready && firstPass)
                                                     firstPass = false;
                                                 continue; // Need to break out of loop for proper counters
                                             }
@@ -192,7 +192,7 @@ namespace ArcheryTimers.ViewModels
                                             jobInfo.SetParameter("_overallProgressCounter", overallProgressCounter);
 
                                             // The first-pass-only step has been run
-                                            if (step.StepType == 2 && firstPass)
+                                            if (step.StepType == StepType.Ready && firstPass)
                                                 firstPass = false;
                                         }
                                     }

@@ -33,21 +33,21 @@ namespace ArcheryTimers.Views
 				    // Six Auto rows in this order: name label, name entry, notes label, notes
 				    // editor, equipment label, equipment editor. Adding a row means moving every
 				    // later row index.
-				    grid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-				    grid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-				    grid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-				    grid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-				    grid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-				    grid.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
+				    grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+				    grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+				    grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+				    grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+				    grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+				    grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 				    // Four equal star columns, so the button in the last one gets a quarter of the
 				    // width.
-				    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-				    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-				    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-				    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
+				    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+				    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+				    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+				    grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 				    Label nameLabel = new Label { 
 					    Padding = new Thickness(5, 0, 0, 0),
-					    FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("12"),
+					    FontSize = 12,
 					    Text = "Name"
 				    };
 				    nameLabel.SetBinding(Label.TextColorProperty, "MyTimer.TimerTextColor");
@@ -57,7 +57,7 @@ namespace ArcheryTimers.Views
 				    Entry MyTimerNameEntry = new Entry { 
 					    StyleId = "MyTimerNameEntry",
 					    Margin = new Thickness(5, 0, 0, 0),
-					    FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("16"),
+					    FontSize = 16,
 					    HorizontalOptions = LayoutOptions.FillAndExpand,
 					    Placeholder = "Name",
 					    VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -78,7 +78,7 @@ namespace ArcheryTimers.Views
 				    grid.Children.Add(MyTimerNameEntry, 0, 3, 1, 2);
 				    Label notesLabel = new Label { 
 					    Padding = new Thickness(5, 10, 0, 0),
-					    FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("12"),
+					    FontSize = 12,
 					    Text = "Notes"
 				    };
 				    notesLabel.SetBinding(Label.TextColorProperty, "MyTimer.TimerTextColor");
@@ -86,8 +86,8 @@ namespace ArcheryTimers.Views
 				    Editor notesEditor = new Editor { 
 					    Margin = new Thickness(5, 0, 0, 0),
 					    AutoSize = EditorAutoSizeOption.TextChanges,
-					    FlowDirection = (FlowDirection)new FlowDirectionConverter().ConvertFromInvariantString("LeftToRight"),
-					    FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("16"),
+					    FlowDirection = FlowDirection.LeftToRight,
+					    FontSize = 16,
 					    HorizontalOptions = LayoutOptions.FillAndExpand,
 					    Placeholder = "Notes",
 					    Visual = (IVisual)new VisualTypeConverter().ConvertFromInvariantString("Default")
@@ -98,7 +98,7 @@ namespace ArcheryTimers.Views
 				    grid.Children.Add(notesEditor, 0, 4, 3, 4);
 				    Label equipmentLabel = new Label { 
 					    Padding = new Thickness(5, 10, 0, 0),
-					    FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("12"),
+					    FontSize = 12,
 					    Text = "Equipment"
 				    };
 				    equipmentLabel.SetBinding(Label.TextColorProperty, "MyTimer.TimerTextColor");
@@ -106,8 +106,8 @@ namespace ArcheryTimers.Views
 				    Editor equipmentEditor = new Editor { 
 					    Margin = new Thickness(5, 0, 0, 0),
 					    AutoSize = EditorAutoSizeOption.TextChanges,
-					    FlowDirection = (FlowDirection)new FlowDirectionConverter().ConvertFromInvariantString("LeftToRight"),
-					    FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("16"),
+					    FlowDirection = FlowDirection.LeftToRight,
+					    FontSize = 16,
 					    HorizontalOptions = LayoutOptions.FillAndExpand,
 					    Placeholder = "Equipment",
 					    Visual = (IVisual)new VisualTypeConverter().ConvertFromInvariantString("Default")
@@ -121,7 +121,7 @@ namespace ArcheryTimers.Views
 					    BorderColor = Color.Transparent,
 					    BorderWidth = 0d,
 					    FontFamily = "FontAwesomeSolidFontFamily",
-					    FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("25"),
+					    FontSize = 25,
 					    HorizontalOptions = LayoutOptions.FillAndExpand,
 					    Text = (string)(root.Resources.TryGetValue("PaintBrush", out object paintBrush) ? paintBrush : Application.Current.Resources["PaintBrush"]),
 					    VerticalOptions = LayoutOptions.FillAndExpand

@@ -119,12 +119,12 @@ namespace ArcheryTimers.ViewModels
                 {
                     Preferences.Set("LastStoreReviewDate", DateTime.Now);
                 }
-                var daysPassed = Preferences.Get("LastStoreReviewDate", DateTime.Now);
+                var lastReviewDate = Preferences.Get("LastStoreReviewDate", DateTime.Now);
                 int cnt1 = cnt + 1;
                 if (cnt1 > 5)
                 {
                     // Only do this every six months
-                    if ((DateTime.Now - daysPassed).TotalDays > 7)
+                    if ((DateTime.Now - lastReviewDate).TotalDays > 7)
                     {
                         CrossStoreReview.Current.RequestReview(false);
                         Analytics.TrackEvent("TimersVM: RequestReview");
